@@ -1,6 +1,7 @@
 using MercatorIni;
 using MercatorApi;
 using MercatorCryptorEngine;
+using MercatorTunnel;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -26,6 +26,11 @@ namespace MercatorOle.net
         private MercatorUi.Main _mercMain;
         private LoginSession _mEx;
 
+        static xMercator()
+        {
+            EmbeddedAssemblyLoader.RegisterResourceResolver();
+        }
+
         public xMercator()
         {
             Api.IsWeb = true;
@@ -33,13 +38,13 @@ namespace MercatorOle.net
 
         public string LastError { get { return _lastError; } }
 
-        public bool Initialize(string mainDir, string idDossier, string userLogin, string userPassword)
+        public bool Initialize(string mainDir, string userLogin, string userbase, string idDossier)
         {
             _lastError = null;
             bool ret = false;
             try
             {
-                ret = InitMercatorLocal(mainDir, idDossier, userLogin, userPassword);
+                ret = InitMercatorLocal(mainDir, userLogin, userbase, idDossier);
             }
             catch (Exception ex)
             {
