@@ -43,7 +43,8 @@ namespace Tests
 
         private static void Sql(string dir, string sql)
         {
-            bool create = Directory.CreateDirectory(dir) != null && !File.Exists(Path.Combine(dir, "data.db"));
+            Directory.CreateDirectory(dir);
+            bool create = !File.Exists(Path.Combine(dir, "data.db"));
             if (!create && sql == "")
                 return;
             using (var connection = new SqliteConnection("Data Source=" + Path.Combine(dir, "data.db")))

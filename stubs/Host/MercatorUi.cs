@@ -92,8 +92,10 @@ namespace MercatorUi
         private static DataRow Row(string sql, params object[] values)
         {
             DataTable table = Table(sql, values);
-            if (table == null || table.Rows.Count > 0)
-                return table?.Rows[0];
+            if (table == null)
+                return null;
+            if (table.Rows.Count > 0)
+                return table.Rows[0];
             Api.LastError = "Aucune ligne : " + sql;
             return null;
         }
@@ -286,7 +288,8 @@ namespace MercatorUi
         {
             long units = (long)Math.Truncate(nombre);
             long cents = (long)Math.Round(Math.Abs(nombre - units) * Math.Pow(10, decimals));
-            return units.ToWords(Culture(langue)) + " " + eur + " " + cents.ToWords(Culture(langue)) + " " + cent;
+            CultureInfo culture = Culture(langue);
+            return units.ToWords(culture) + " " + eur + " " + cents.ToWords(culture) + " " + cent;
         }
     }
 }
