@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Threading;
+using System.Xml;
 using Mono.Data.Sqlite;
 using MercatorOle.net;
 using MercatorUi.ICustomizers;
@@ -135,17 +136,29 @@ namespace Tests
         {
             Open("INSERT INTO STOCK (ID, NOM) VALUES ('A1', 'Marteau'), ('A2', 'Clou');" +
                  "INSERT INTO DOCUM VALUES ('LISTE', 'STOCK', '', 'Liste', 'List', 'Lijst', '*ALL', 0, 1, 0, 'SELECT ID, NOM FROM STOCK ORDER BY ID', '')," +
-                 "('CLOUS', 'STOCK', '', 'Clous', 'Nails', 'Nagels', '*ALL', 0, 1, 0, 'SELECT ID, NOM FROM STOCK ORDER BY ID', 'Tests.OnlyA2');");
+                 "('CLOUS_SEUL', 'STOCK', '', 'Clous', 'Nails', 'Nagels', '*ALL', 0, 1, 0, 'SELECT ID, NOM FROM STOCK ORDER BY ID', 'Tests.OnlyA2');");
             string path = mercator.DocumToXml("LISTE", "x1");
             Assert.EndsWith("x1.xml", path);
             string xml = File.ReadAllText(Path.Combine(data, "temp", "xml", "x1.xml"));
             Assert.Contains("<NOM>Marteau</NOM>", xml);
             Assert.Contains("<NOM>Clou</NOM>", xml);
             Assert.True(File.Exists(Path.Combine(data, "temp", "xml", "x1.xsd")));
-            mercator.DocumToXml("CLOUS", "x2");
+            mercator.DocumToXml("CLOUS_SEUL", "x2");
             xml = File.ReadAllText(Path.Combine(data, "temp", "xml", "x2.xml"));
             Assert.DoesNotContain("Marteau", xml);
             Assert.Contains("<NOM>Clou</NOM>", xml);
+            // An id of the full ten characters names the root element as written, so the schema's include goes inside it.
+            var document = new XmlDocument();
+            document.LoadXml(xml);
+            Assert.EndsWith("x2.xsd", document.DocumentElement.LastChild.Attributes["schemaLocation"].Value);
+        }
+
+        [Fact]
+        public void DocumsForOle_lists_the_single_documents_of_each_module_in_the_modules_order()
+        {
+            Open("INSERT INTO DOCUM (DO_IDENTIF, DO_MODULE, DO_PROFIL, DO_NOM_F, DO_USERS, EC_MULTIPLE) VALUES ('LISTE', 'STOCK', '', 'Liste', '*ALL', 0)," +
+                 "('CLIENTS', 'CLI', '', 'Clients', '*ALL', NULL), ('MULTI', 'CLI', '', 'Multiple', '*ALL', 1);");
+            Assert.Equal("CLIENTS;CLI;1;Clients\r\nLISTE;STOCK;3;Liste\r\n", mercator.DocumsForOle());
         }
 
         [Fact]

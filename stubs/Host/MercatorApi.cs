@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 using MercatorTunnel;
 
@@ -68,7 +69,8 @@ namespace MercatorApi
             try
             {
                 using (var connection = new SqliteConnection("Data Source=" + Path.Combine(dir, "data.db") + ";FailIfMissing=True"))
-                using (var command = new SqliteCommand(sql, connection))
+                // src/ writes the host's SQL Server dialect: its ISNULL(a, b) is SQLite's IFNULL(a, b).
+                using (var command = new SqliteCommand(Regex.Replace(sql, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase), connection))
                 {
                     foreach (MercatorSqlParam p in parameters)
                         command.Parameters.AddWithValue(p.Name, p.Value ?? DBNull.Value);

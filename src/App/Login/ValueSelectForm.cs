@@ -56,7 +56,7 @@ namespace App.Login
 				dv.Sort = EncodedStrings.DecodeString(4696);
 				int indice = dv.Find(text);
 				if (indice != -1)
-					dataGridView.CurrentCell = dataGridView.Rows[indice].Cells[0];
+					dataGridView.CurrentCell = dataGridView.Rows[ds.Tables[0].Rows.IndexOf(dv[indice].Row)].Cells[0];
 			}
 		}
 		protected override void Dispose(bool disposing)

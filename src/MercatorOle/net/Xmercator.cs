@@ -186,28 +186,31 @@ namespace MercatorOle.net
 
             int order = 1;
             StringBuilder sb = new StringBuilder();
+            List<MercatorSqlParam> parms = new List<MercatorSqlParam>();
             foreach (Sig sg in _SigsStatic.Sigs)
             {
                 if (sb.Length > 0)
                     sb.AppendLine("UNION");
-                sb.AppendFormat("SELECT @LANGUE AS LGUE, DO_IDENTIF, DO_MODULE, DO_PROFIL, DO_NOM_{0} AS NOM, @ORDER AS O\r\n" +
+                parms.Add(new MercatorSqlParam("@LANGUE" + order, sg.Caption[Globals.Langue], SqlDbType.VarChar));
+                parms.Add(new MercatorSqlParam("@ORDER" + order, order, SqlDbType.Int));
+                sb.AppendFormat("SELECT @LANGUE{4} AS LGUE, DO_IDENTIF, DO_MODULE, DO_PROFIL, DO_NOM_{0} AS NOM, @ORDER{4} AS O\r\n" +
                     "                FROM DOCUM\r\n" +
                     "                WHERE DO_MODULE = '{1}'\r\n" +
                     "{2}" +
-                    "                AND ISNULL(EC_MULTIPLE, 0) = 0",
+                    "                AND ISNULL(EC_MULTIPLE, 0) = 0\r\n",
                                 Globals.Langue, sg.Module, AND_DO_PROFIL, sg.Caption[Globals.Langue], order);
                 order++;
             }
 
             sb.Insert(0, @"
-                    SELECT DISTINCT DO_IDENTIF, NOM
+                    SELECT DISTINCT DO_IDENTIF, DO_MODULE, DO_PROFIL, NOM, O
                     FROM
                     (");
 
             sb.AppendLine(") AS X ORDER BY O, DO_PROFIL, NOM");
             sb.AppendLine();
 
-            DataSet ds = Api.Zselect(Globals.RepData, sb.ToString());
+            DataSet ds = Api.Zselect(Globals.RepData, sb.ToString(), parms, false);
             if (ds == null)
                 return "";
 
@@ -295,12 +298,14 @@ namespace MercatorOle.net
                     ds.Tables[0].WriteXml(xmlWriter);
                     xml = xmlWriter.ToString();
                 }
-                xml = xml.Replace("</" + ds.DataSetName + ">", "</ds:" + ds.DataSetName + string.Format("><xs:include schemaLocation=\"{0}\" /></", fullPathSchemaXmlFileName));
+                xml = xml.Replace("</" + ds.DataSetName + ">", string.Format("<xs:include xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" schemaLocation=\"{0}\" /></", fullPathSchemaXmlFileName) + ds.DataSetName + ">");
                 
                 Api.StrToFile(xml, fullPathDataXmlFileName);
             }
-            catch
+            catch (Exception e)
             {
+                DialogResult dr = MessageBox.Show(e.Message);
+                return null;
             }
 
             if (!File.Exists(fullPathDataXmlFileName))
