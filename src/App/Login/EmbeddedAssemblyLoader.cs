@@ -41,13 +41,13 @@ namespace App.Login
         private static Assembly OnResourceResolve(object sender, ResolveEventArgs args)
         {
             if (EmbeddedAssemblyLoader.resourceAssembly == null)
-                return (Assembly)null;
+                return null;
             foreach (string manifestResourceName in EmbeddedAssemblyLoader.resourceAssembly.GetManifestResourceNames())
             {
                 if (manifestResourceName == args.Name)
                     return EmbeddedAssemblyLoader.resourceAssembly;
             }
-            return (Assembly)null;
+            return null;
         }
     }
 }

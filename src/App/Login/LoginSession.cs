@@ -60,9 +60,8 @@ namespace App.Login
                 // ini.
                 if (this.Dossier == "" && this.iniFileExists)
                     this.Dossier = new IniFile(this.RepositoryPath + EncodedStrings.DecodeString(3718)).IniReadValue(EncodedStrings.DecodeString(3753), EncodedStrings.DecodeString(3780));
-                string SOSQL = "";
                 // The folder is bound as a Char parameter of length 10.
-                DataSet dataSet = Api.Zselect(this.RepositoryPath, SOSQL + EncodedStrings.DecodeString(3795), new MercatorSqlParam(EncodedStrings.DecodeString(4283), (object)this.Dossier, SqlDbType.Char, 10));
+                DataSet dataSet = Api.Zselect(this.RepositoryPath, EncodedStrings.DecodeString(3795), new MercatorSqlParam(EncodedStrings.DecodeString(4283), this.Dossier, SqlDbType.Char, 10));
                 if (dataSet == null)
                     return "";
                 // A single result table means the lookup settled the folder, so no dialog is

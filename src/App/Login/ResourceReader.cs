@@ -23,7 +23,7 @@ namespace App.Login {
 			byte flags = (byte)stream.ReadByte();
 			// This needs a seekable stream with a known Length.
 			byte[] data = new byte[stream.Length-1];
-			int bytesRead = stream.Read(data,0,data.Length);
+			stream.Read(data,0,data.Length);
             if ((flags & 1) != 0) {
                 DESCryptoServiceProvider des = new DESCryptoServiceProvider();
                 byte[] iv = new byte[8];
@@ -33,7 +33,7 @@ namespace App.Login {
                 Buffer.BlockCopy(data,8,key,0,8);
 				bool keyIsEmpty = true;
 				foreach (var keyByte in key) {
-					if (keyByte != (byte)0) {
+					if (keyByte != 0) {
 						keyIsEmpty = false;
 						break;
 					}

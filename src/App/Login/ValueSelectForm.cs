@@ -50,8 +50,7 @@ namespace App.Login
 			registryKey.Close();
 			if (text.Trim() != "")
 			{
-				DataView dv = new DataView();
-				dv = new DataView(ds.Tables[0]);
+				DataView dv = new DataView(ds.Tables[0]);
 				// DataView.Find needs Sort set to the column being searched.
 				dv.Sort = EncodedStrings.DecodeString(4696);
 				int indice = dv.Find(text);

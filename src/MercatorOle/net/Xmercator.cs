@@ -257,13 +257,13 @@ namespace MercatorOle.net
 
             if (ds == null)
             {
-                DialogResult dr = MessageBox.Show(Api.LastError);
+                MessageBox.Show(Api.LastError);
                 return null;
             }
 
             if (ds.Tables.Count == 0)
             {
-                DialogResult dr = MessageBox.Show("Rien dans le dataset");
+                MessageBox.Show("Rien dans le dataset");
                 return null;
             }
 
@@ -271,12 +271,12 @@ namespace MercatorOle.net
             {
                 if (!Directory.Exists(Globals.RepData + @"temp\xml\"))
                 {
-                    DirectoryInfo di = Directory.CreateDirectory(Globals.RepData + @"temp\xml\");
+                    Directory.CreateDirectory(Globals.RepData + @"temp\xml\");
                 }
             }
             catch (Exception e)
             {
-                DialogResult dr = MessageBox.Show("The process failed: Creation de " + Globals.RepData + @"temp\xml\toto.txt\r\n" + e.Message);
+                MessageBox.Show("The process failed: Creation de " + Globals.RepData + @"temp\xml\toto.txt\r\n" + e.Message);
                 return null;
             }
 
@@ -304,18 +304,18 @@ namespace MercatorOle.net
             }
             catch (Exception e)
             {
-                DialogResult dr = MessageBox.Show(e.Message);
+                MessageBox.Show(e.Message);
                 return null;
             }
 
             if (!File.Exists(fullPathDataXmlFileName))
             {
-                DialogResult dr = MessageBox.Show(string.Format(MercatorUi._Divers.Iif_langue(Globals.Langue, "Fichier data {0} non créé", "Data file file {0} not created", "??? {0}"), fullPathDataXmlFileName));
+                MessageBox.Show(string.Format(MercatorUi._Divers.Iif_langue(Globals.Langue, "Fichier data {0} non créé", "Data file file {0} not created", "??? {0}"), fullPathDataXmlFileName));
                 return null;
             }
             if (!File.Exists(fullPathSchemaXmlFileName))
             {
-                DialogResult dr = MessageBox.Show(string.Format(MercatorUi._Divers.Iif_langue(Globals.Langue, "Fichier data {0} non créé", "Data file file {0} not created", "??? {0}"), fullPathSchemaXmlFileName));
+                MessageBox.Show(string.Format(MercatorUi._Divers.Iif_langue(Globals.Langue, "Fichier data {0} non créé", "Data file file {0} not created", "??? {0}"), fullPathSchemaXmlFileName));
                 return null;
             }
             return fullPathDataXmlFileName;
