@@ -17,7 +17,7 @@ namespace App.Login
     internal class LoginSession
     {
         internal string Language;
-        internal string RepositoryPath;
+        internal string MainDir;
         internal string Dossier;
         internal string Password;
         private bool iniFileExists;
@@ -38,12 +38,12 @@ namespace App.Login
             else if (this.Language == EncodedStrings.DecodeString(4368))
                 Api.ApiLangue = ApiLangues.an_neerlandais;
             // The ini paths below are built by plain concatenation onto this path.
-            this.RepositoryPath = Api.AddBS(_rep_mercator);
+            this.MainDir = Api.AddBS(_rep_mercator);
             this.Dossier = _dossier;
             this.Password = _password;
             // This is checked only once, so a file created later by this instance is not seen by
             // it.
-            this.iniFileExists = File.Exists(this.RepositoryPath + EncodedStrings.DecodeString(3718));
+            this.iniFileExists = File.Exists(this.MainDir + EncodedStrings.DecodeString(3718));
         }
 
         public string GetDossier()
@@ -53,15 +53,15 @@ namespace App.Login
             {
                 // If this setting does not hold the expected value, no folder is chosen at all and
                 // the result is an empty string.
-                if (new IniFile(this.RepositoryPath + EncodedStrings.DecodeString(1)).IniReadValue(EncodedStrings.DecodeString(32), EncodedStrings.DecodeString(49)).Trim() != EncodedStrings.DecodeString(74))
+                if (new IniFile(this.MainDir + EncodedStrings.DecodeString(1)).IniReadValue(EncodedStrings.DecodeString(32), EncodedStrings.DecodeString(49)).Trim() != EncodedStrings.DecodeString(74))
                     return "";
                 this.Dossier = Api.IsNull(this.Dossier);
                 // A folder passed to the constructor takes precedence over the one stored in the
                 // ini.
                 if (this.Dossier == "" && this.iniFileExists)
-                    this.Dossier = new IniFile(this.RepositoryPath + EncodedStrings.DecodeString(3718)).IniReadValue(EncodedStrings.DecodeString(3753), EncodedStrings.DecodeString(3780));
+                    this.Dossier = new IniFile(this.MainDir + EncodedStrings.DecodeString(3718)).IniReadValue(EncodedStrings.DecodeString(3753), EncodedStrings.DecodeString(3780));
                 // The folder is bound as a Char parameter of length 10.
-                DataSet dataSet = Api.Zselect(this.RepositoryPath, EncodedStrings.DecodeString(3795), new MercatorSqlParam(EncodedStrings.DecodeString(4283), this.Dossier, SqlDbType.Char, 10));
+                DataSet dataSet = Api.Zselect(this.MainDir, EncodedStrings.DecodeString(3795), new MercatorSqlParam(EncodedStrings.DecodeString(4283), this.Dossier, SqlDbType.Char, 10));
                 if (dataSet == null)
                     return "";
                 // A single result table means the lookup settled the folder, so no dialog is
@@ -74,7 +74,7 @@ namespace App.Login
                 dataSet.Tables.Remove(dataSet.Tables[1]);
                 using (ValueSelectForm valueSelectForm = new ValueSelectForm(dataSet, codsoc))
                 {
-                    valueSelectForm.IniDirectory = this.RepositoryPath;
+                    valueSelectForm.IniDirectory = this.MainDir;
                     valueSelectForm.cancelButton.Text = Api.Iif_langue(this.Language, 1);
                     if (this.Language == EncodedStrings.DecodeString(4338))
                         valueSelectForm.saveToIniCheckBox.Text = EncodedStrings.DecodeString(4341);
@@ -108,7 +108,7 @@ namespace App.Login
                 return this.Password;
             if (this.Password == "" && this.iniFileExists)
             {
-                IniFile iniFile = new IniFile(this.RepositoryPath + EncodedStrings.DecodeString(3718));
+                IniFile iniFile = new IniFile(this.MainDir + EncodedStrings.DecodeString(3718));
                 // The key is set before decrypting. The same key is set before encrypting below so
                 // that stored values round-trip.
                 CryptorEngine.SecurityKey = EncodedStrings.DecodeString(4419);
@@ -142,7 +142,7 @@ namespace App.Login
                     // can read it instead of prompting.
                     if (passwordForm.ShowPasswordCheck.Checked)
                     {
-                        IniFile iniFile = new IniFile(this.RepositoryPath + EncodedStrings.DecodeString(3718));
+                        IniFile iniFile = new IniFile(this.MainDir + EncodedStrings.DecodeString(3718));
                         CryptorEngine.SecurityKey = EncodedStrings.DecodeString(4419);
                         iniFile.IniWriteValue(EncodedStrings.DecodeString(3753), EncodedStrings.DecodeString(4468), CryptorEngine.Encrypt(passwordForm.PasswordBox.Text.Trim(), false));
                     }

@@ -24,7 +24,7 @@ namespace MercatorOle.net
         private string _lastError;
 
         private MercatorUi.Main _mercMain;
-        private LoginSession _mEx;
+        private LoginSession _loginSession;
 
         static xMercator()
         {
@@ -88,9 +88,9 @@ namespace MercatorOle.net
                     _lastError = "Erreur à la lecture des paramètres de connexion : " + Api.LastError;
                     return false;
                 }
-                int crLux = Convert.ToInt32(ds2.Tables[1].Rows[0]["DO_CRYPT"]);
+                int cryptLength = Convert.ToInt32(ds2.Tables[1].Rows[0]["DO_CRYPT"]);
                 foreach (DataRow r in ds2.Tables[0].Rows)
-                    r["DO_PASSWORD"] = Api.DecryptStr(r["DO_PASSWORD"].ToString().PadRight(crLux), r["DO_IDENTIF"].ToString().PadRight(10)).TrimEnd();
+                    r["DO_PASSWORD"] = Api.DecryptStr(r["DO_PASSWORD"].ToString().PadRight(cryptLength), r["DO_IDENTIF"].ToString().PadRight(10)).TrimEnd();
                 DataRow[] drDos = ds2.Tables[0].Select(string.Format("DO_PROFIL = '{0}'", Api.UnquoteSql(idDossier)));
                 if (drDos.Length == 0)
                     userbase = "oldi.";
@@ -162,18 +162,18 @@ namespace MercatorOle.net
 
         public bool InitMercatorExcel(string langue, string rep_mercator, string dossier, string password)
         {
-            _mEx = new LoginSession(langue, rep_mercator, dossier, password);
+            _loginSession = new LoginSession(langue, rep_mercator, dossier, password);
             return true;
         }
 
         public string GetDossier()
         {
-            return _mEx.GetDossier();
+            return _loginSession.GetDossier();
         }
 
         public string GetPassword()
         {
-            return _mEx.GetPassword();
+            return _loginSession.GetPassword();
         }
 
         public string DocumsForOle()
@@ -859,14 +859,14 @@ namespace MercatorOle.net
 
             try
             {
-                Assembly assembly1 = Assembly.LoadFrom(assembly);
-                object o1 = assembly1.CreateInstance(className, true);
-                MethodInfo methodInfo = o1.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public);
+                Assembly loadedAssembly = Assembly.LoadFrom(assembly);
+                object instance = loadedAssembly.CreateInstance(className, true);
+                MethodInfo methodInfo = instance.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public);
                 if (methodInfo == null)
                 {
                     throw new ApplicationException(string.Format("Method {0} was not found in class {1} of assembly {2}", method, className, assembly));
                 }
-                return methodInfo.Invoke(o1, parameters);
+                return methodInfo.Invoke(instance, parameters);
             }
             catch (Exception ex)
             {
